@@ -1,0 +1,23 @@
+using UnityEngine;
+using System;
+using Desktopia;
+using System.IO;
+using UnityEngine.UI;
+
+public class DragDrop : MonoBehaviour
+{
+    [SerializeField] private RawImage image;
+
+    void Start()
+    {
+        Files.DragDrop.AddCallback(new Action<string[], Vector2>(OnDragDrop));
+    }
+
+    private void OnDragDrop(string[] files, Vector2 point)
+    {
+        var binary = File.ReadAllBytes(files[0]);
+        Texture2D texture = new Texture2D(2, 2);
+        texture.LoadImage(binary);
+        image.texture = texture;
+    }
+}
