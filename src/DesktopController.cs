@@ -31,6 +31,7 @@ public class DesktopController : MonoBehaviour
         _demonCreator = DemonCreator.Instance;
         _inputHandler = Singleton<InputHandler>.Instance;
         _inputHandler.QuitPressed.AddListener(Quit);
+        Singleton<MusicController>.Instance.ChangeToIngameVolume();
 
         _mainCamera = Camera.main!;
 

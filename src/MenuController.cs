@@ -228,6 +228,7 @@ public class MenuController : MonoBehaviour
         CreateDemonSlot(slot);
 
         TargetSlot = slot;
+        PlayerPrefs.SetInt("Slot", slot);
         _desktopButton.SetActive(PlayerPrefs.GetFloat($"{TargetSlot}Body1", 0f) != 0f);
     }
 }
