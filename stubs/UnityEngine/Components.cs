@@ -189,8 +189,6 @@ namespace UnityEngine.U2D
 
         public void SetRightTangent(int index, Vector3 tangent) => points[index] = points[index] with { right = tangent };
 
-        public int GetPointCount() => points.Count;
-
         public override string ToString() => $"spline {points.Count} points {string.Join(" ", points.Select(p => p.position))}";
     }
 

@@ -17,7 +17,7 @@ namespace UnityEngine
 
         public float magnitude => MathF.Sqrt(x * x + y * y);
 
-        public void Normalize() => this = magnitude > 1e-5f ? this / magnitude : default;
+        public void Normalize() => this = magnitude > 1e-5f ? this * (1 / magnitude) : default;
 
         public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
 
@@ -27,7 +27,6 @@ namespace UnityEngine
         public static Vector2 operator -(Vector2 a, Vector2 b) => new(a.x - b.x, a.y - b.y);
         public static Vector2 operator *(Vector2 a, Vector2 b) => new(a.x * b.x, a.y * b.y);
         public static Vector2 operator *(Vector2 a, float d) => new(a.x * d, a.y * d);
-        public static Vector2 operator /(Vector2 a, float d) => new(a.x / d, a.y / d);
         // Equal when closer than 1e-5, as in Unity.
         public static bool operator ==(Vector2 a, Vector2 b) => (a - b).magnitude < 1e-5f;
         public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
