@@ -114,7 +114,8 @@ public class JobTests
         shown = Run("click PentagramDrawer Redraw\nwait 1\nshow");
         Assert.DoesNotContain("Demon/Body", shown);
         Assert.Contains("slider 1", shown);
-        Assert.Contains("line 22 points", Run(Stroke(660, 380, 20) + "show"));
+        // Drawing again works, and a stroke that leaves the circle stops at its edge.
+        Assert.Contains("line 11 points", Run(Stroke(900, 360, 20) + "show"));
     }
 
     [Fact]
