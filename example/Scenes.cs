@@ -35,16 +35,15 @@ public static class Scenes
     static void Menu()
     {
         Make("Main Camera").AddComponent<Camera>();
-        // The slots and the demon come first, so that their Start looks up their eyes before
-        // MenuController's Start hides the slots.
-        var slots = Enumerable.Range(0, 3).Select(i => Demon($"Slot{i}", false)).ToArray();
-        for (int i = 0; i < slots.Length; i++) slots[i].transform.localPosition = new Vector2(i * 4 - 4, 0);
-        Demon("Demon", true);
-
         var canvas = Make("Canvas");
         var mainPanel = Make("MainPanel", canvas);
         var createPanel = Make("CreatePanel", canvas);
         var selectPanel = Make("SelectPanel", canvas);
+        // The slots and the demon come before MenuController, so that their Start looks up their
+        // eyes before MenuController's Start hides them; the demon shows with the create panel.
+        var slots = Enumerable.Range(0, 3).Select(i => Demon($"Slot{i}", false)).ToArray();
+        for (int i = 0; i < slots.Length; i++) slots[i].transform.localPosition = new Vector2(i * 4 - 4, 0);
+        Demon("Demon", true, createPanel);
         var desktopButton = Make("DesktopButton", canvas);
         var fade = Make("Fade", canvas).AddComponent<Image>();
 
@@ -101,9 +100,9 @@ public static class Scenes
     /// The demon of the Menu and GameOverlay scenes (whole: its parts in VisiblePart's order, hidden
     /// until it is made) or a menu slot's head; either way with its 57 points and gradients.
     /// </summary>
-    static DemonHeadCreator Demon(string name, bool whole)
+    static DemonHeadCreator Demon(string name, bool whole, GameObject parent = null)
     {
-        var root = Make(name);
+        var root = Make(name, parent);
         var parts = Enum.GetValues<VisiblePart>()
             .Where(p => whole || p is VisiblePart.Head or VisiblePart.LeftHorn or VisiblePart.RightHorn or VisiblePart.Eye)
             .ToDictionary(p => p, p => Make(p.ToString(), root, !whole));
