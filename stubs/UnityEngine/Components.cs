@@ -80,8 +80,7 @@ namespace UnityEngine
 
     public class Texture2D : Object
     {
-        public int width { get; private set; }
-        public int height { get; private set; }
+        int width, height;
 
         public Texture2D(int width, int height)
         {

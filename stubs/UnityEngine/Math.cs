@@ -49,12 +49,11 @@ namespace UnityEngine
             this.z = z;
         }
 
-        public static Vector3 operator +(Vector3 a, Vector3 b) => new(a.x + b.x, a.y + b.y, a.z + b.z);
-        public static Vector3 operator -(Vector3 a, Vector3 b) => new(a.x - b.x, a.y - b.y, a.z - b.z);
+        internal static Vector3 Add(Vector3 a, Vector3 b, float k = 1) => new(a.x + b.x * k, a.y + b.y * k, a.z + b.z * k);
 
         public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
         {
-            var d = target - current;
+            var d = Add(target, current, -1);
             var length = MathF.Sqrt(d.x * d.x + d.y * d.y + d.z * d.z);
             if (length <= maxDistanceDelta || length == 0) return target;
             var k = maxDistanceDelta / length;

@@ -111,8 +111,8 @@ namespace UnityEngine
 
         public Vector3 position
         {
-            get => parent == null ? localPosition : parent.position + localPosition;
-            set => localPosition = parent == null ? value : value - parent.position;
+            get => parent == null ? localPosition : Vector3.Add(parent.position, localPosition);
+            set => localPosition = parent == null ? value : Vector3.Add(value, parent.position, -1);
         }
 
         public int childCount => children.Count;

@@ -62,7 +62,6 @@ namespace UnityEngine
         public static void Frame()
         {
             frameCount++;
-            Time.deltaTime = 1f / 60;
             foreach (var b in behaviours.ToList())
                 if (b.live && !b.started) { b.started = true; Call(b, "Start"); }
             for (fixedTime += Time.deltaTime; fixedTime >= Time.fixedDeltaTime; fixedTime -= Time.fixedDeltaTime) Each("FixedUpdate");
@@ -122,7 +121,7 @@ namespace UnityEngine
             var clone = Copy(original, parent);
             clone.name = original.name + "(Clone)";
             loading = wasLoading;
-            foreach (var b in BehavioursIn(clone)) if (!loading && clone.activeInHierarchy && b.gameObject.activeInHierarchy) Wake(b);
+            foreach (var b in BehavioursIn(clone)) if (!loading && b.gameObject.activeInHierarchy) Wake(b);
             return clone;
         }
 
@@ -229,7 +228,7 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static float deltaTime { get; internal set; } = 1f / 60;
+        public static float deltaTime => 1f / 60;
         public static float fixedDeltaTime => 0.02f;
     }
 
