@@ -7,6 +7,8 @@ using UnityEngine.UI;
 public class DragDrop : MonoBehaviour
 {
     [SerializeField] private RawImage image;
+    // The texture of the last drop, released when the next drop replaces it.
+    private Texture2D _droppedTexture;
 
     void Start()
     {
@@ -16,8 +18,10 @@ public class DragDrop : MonoBehaviour
     private void OnDragDrop(string[] files, Vector2 point)
     {
         var binary = File.ReadAllBytes(files[0]);
+        Destroy(_droppedTexture);
         Texture2D texture = new Texture2D(2, 2);
         texture.LoadImage(binary);
         image.texture = texture;
+        _droppedTexture = texture;
     }
 }

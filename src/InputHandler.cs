@@ -50,6 +50,14 @@ public class InputHandler : Singleton<InputHandler>
         // The base Awake keeps the first instance across scene loads and destroys later copies.
         base.Awake();
 
+        // A copy that the base Awake destroys stays disabled and wires nothing, so only the kept
+        // instance handles and enables the actions of the shared asset.
+        if (Instance != this)
+        {
+            enabled = false;
+            return;
+        }
+
         // FindActionMap and FindAction return null for a name that is not in the asset, which
         // makes the subscriptions below fail, so the serialized names must match the asset.
         _mousePressedAction = _playerControls.FindActionMap(_playerActionMapName).FindAction(_mousePressed);
@@ -96,11 +104,17 @@ public class InputHandler : Singleton<InputHandler>
     {
         _mousePressedAction.Enable();
         _mousePositionAction.Enable();
+        _shiftAction.Enable();
+        _altAction.Enable();
+        _quitAction.Enable();
     }
 
     private void OnDisable()
     {
         _mousePressedAction.Disable();
         _mousePositionAction.Disable();
+        _shiftAction.Disable();
+        _altAction.Disable();
+        _quitAction.Disable();
     }
 }

@@ -160,7 +160,7 @@ public class PentagramDrawer : MonoBehaviour
 
         foreach (LineRenderer line in _lines)
         {
-            Destroy(line);
+            Destroy(line.gameObject);
         }
         _lines.Clear();
 
@@ -322,9 +322,11 @@ public class PentagramDrawer : MonoBehaviour
 
         _currentLine = null;
 
-        // Chalk and the slider return to full; CompleteDrawing has already removed the strokes.
+        // Chalk and the slider return to full and the last drawing's points are dropped, so the
+        // next demon comes from the new strokes alone; CompleteDrawing has already removed the strokes.
         _chalkRemaining = 5;
         _chalkSlider.value = 1;
+        coords.Clear();
 
         _perntagramBackgroundAnim.gameObject.SetActive(true);
         _perntagramBackgroundAnim.speed = 0;

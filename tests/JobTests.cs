@@ -122,12 +122,17 @@ public class JobTests
     public void EachPointAddsItsAngleToItsRadiusBandsCoefficients()
     {
         // One point at (0, 2) in the world: band 3, angle 90, which is the sixth array, the wing's.
+        const string point = "mouse 640 500\npress leftButton\nwait 2\nmouse 640 504\nwait 2\nrelease leftButton\nclick PentagramDrawer CompleteDrawing";
         Menu();
-        Run("click MenuController CreateDemonMenu\nwait 1\nmouse 640 500\npress leftButton\nwait 2\nmouse 640 504\nwait 2\nrelease leftButton\nclick PentagramDrawer CompleteDrawing");
+        Run("click MenuController CreateDemonMenu\nwait 1\n" + point);
         Assert.Equal(0.0225f, PlayerPrefs.GetFloat("0Wing0"), 5);
         Assert.Equal(1f, PlayerPrefs.GetFloat("0Wing1"), 5);
         Assert.Equal(0.55f, PlayerPrefs.GetFloat("0Wing2"), 5);
         Assert.Equal(-0.125f, PlayerPrefs.GetFloat("0Arm1"));
+
+        // After Redraw the demon comes from the new drawing alone.
+        Run("click PentagramDrawer Redraw\nwait 1\n" + point);
+        Assert.Equal(0.0225f, PlayerPrefs.GetFloat("0Wing0"), 5);
     }
 
     [Fact]

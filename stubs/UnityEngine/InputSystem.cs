@@ -12,10 +12,7 @@ namespace UnityEngine.InputSystem
         internal static readonly List<InputActionAsset> loaded = new();
         readonly List<InputActionMap> maps = new();
 
-        /// <summary>
-        /// Reads the JSON form of an actions asset. It is the project-wide asset, so its actions are
-        /// enabled once it is loaded, as Unity 6 does.
-        /// </summary>
+        /// <summary>Reads the JSON form of an actions asset; its actions start disabled.</summary>
         public static InputActionAsset FromJson(string json)
         {
             var root = JsonDocument.Parse(json).RootElement;
@@ -24,7 +21,7 @@ namespace UnityEngine.InputSystem
             {
                 var map = new InputActionMap { name = m.GetProperty("name").GetString() };
                 foreach (var a in m.GetProperty("actions").EnumerateArray())
-                    map.actions.Add(new InputAction { name = a.GetProperty("name").GetString(), enabled = true });
+                    map.actions.Add(new InputAction { name = a.GetProperty("name").GetString() });
                 foreach (var b in m.GetProperty("bindings").EnumerateArray())
                     map.FindAction(b.GetProperty("action").GetString()).paths.Add(b.GetProperty("path").GetString());
                 asset.maps.Add(map);
