@@ -1,5 +1,4 @@
 using UnityEngine;
-using System;
 using Desktopia;
 using System.IO;
 using UnityEngine.UI;
@@ -12,7 +11,7 @@ public class DragDrop : MonoBehaviour
 
     void Start()
     {
-        Files.DragDrop.AddCallback(new Action<string[], Vector2>(OnDragDrop));
+        Files.DragDrop.AddCallback(OnDragDrop);
     }
 
     private void OnDragDrop(string[] files, Vector2 point)

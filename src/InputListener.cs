@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Desktopia;
@@ -11,7 +10,7 @@ public class InputListener : MonoBehaviour
 
     void Start()
     {
-        Inputs.AddOnKeyDown(KeyCode.Escape, new Action(Quit));
+        Inputs.AddOnKeyDown(KeyCode.Escape, Quit);
     }
 
     void Update()

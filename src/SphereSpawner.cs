@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Desktopia;
@@ -15,7 +14,7 @@ public class SphereSpawner : MonoBehaviour
         Colliders.RecalculateScreenToWorld();
 
         spheres = new List<GameObject>();
-        Inputs.AddOnKeyDown(KeyCode.Space, new Action(Spawn));
+        Inputs.AddOnKeyDown(KeyCode.Space, Spawn);
     }
 
     private void Spawn()
