@@ -33,7 +33,7 @@ public class DesktopController : MonoBehaviour
         _inputHandler.QuitPressed.AddListener(Quit);
         Singleton<MusicController>.Instance.ChangeToIngameVolume();
 
-        _mainCamera = Camera.main!;
+        _mainCamera = Camera.main;
 
         float[] body = { PlayerPrefs.GetFloat($"{_targetSlot}Body0"),
                          PlayerPrefs.GetFloat($"{_targetSlot}Body1"),

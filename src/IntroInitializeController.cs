@@ -36,7 +36,7 @@ public class IntroInitializeController : MonoBehaviour
     /// </summary>
     void FinishInitializing()
     {
-        SceneController.Instance.ActiveScene = ("Menu");
+        SceneController.Instance.ActiveScene = "Menu";
     }
 
     void Awake()

@@ -353,6 +353,6 @@ public class PentagramDrawer : MonoBehaviour
 
         // The background shows only when the float stored under the selected slot's key plus
         // "Body0" is non-zero; with nothing stored it reads as 0 and stays hidden.
-        _perntagramBackgroundAnim.gameObject.SetActive(PlayerPrefs.GetFloat(MenuController.Instance.TargetSlot + "Body" + 0.ToString(), 0) != 0);
+        _perntagramBackgroundAnim.gameObject.SetActive(PlayerPrefs.GetFloat(MenuController.Instance.TargetSlot + "Body0", 0) != 0);
     }
 }
