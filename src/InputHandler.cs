@@ -2,7 +2,7 @@
  * Wraps an Input System actions asset as a persistent singleton. Awake finds the mouse press,
  * mouse position, Shift, Alt and Q actions in one action map by their configured names and wires
  * them to events and flags. Mouse press and release become OnMousePressed and OnMouseReleased, and
- * the pointer position is cached in MousePoisition. QuitPressed fires when Q is performed while
+ * the pointer position is cached in MousePosition. QuitPressed fires when Q is performed while
  * Shift and Alt are both held.
  */
 using UnityEngine;
@@ -34,7 +34,7 @@ public class InputHandler : Singleton<InputHandler>
     private InputAction _altAction;
     private InputAction _quitAction;
 
-    public Vector2 MousePoisition { get; private set; }
+    public Vector2 MousePosition { get; private set; }
 
     public UnityEvent OnMousePressed;
     public UnityEvent OnMouseReleased;
@@ -76,9 +76,9 @@ public class InputHandler : Singleton<InputHandler>
         _mousePressedAction.performed += context => OnMousePressed.Invoke();
         _mousePressedAction.canceled += context => OnMouseReleased.Invoke();
 
-        // Position is read only when the action performs, so MousePoisition keeps the last
+        // Position is read only when the action performs, so MousePosition keeps the last
         // reported value between moves.
-        _mousePositionAction.performed += context => MousePoisition = context.ReadValue<Vector2>();
+        _mousePositionAction.performed += context => MousePosition = context.ReadValue<Vector2>();
 
         _shiftAction.performed += context => { _shiftHolding = true; };
         _shiftAction.canceled += context => { _shiftHolding = false; };

@@ -120,7 +120,7 @@ public class PentagramDrawer : MonoBehaviour
             //Если мы держим мышь, создает линии
             if (_isPressed)
             {
-                Vector2 point_pos = _mainCamera.ScreenToWorldPoint(_inputHandler.MousePoisition);
+                Vector2 point_pos = _mainCamera.ScreenToWorldPoint(_inputHandler.MousePosition);
 
                 //Если пользователь попытался выйти за границу рисования
                 if (Vector2.Distance(point_pos, _center) > _drawingRange)
@@ -247,7 +247,7 @@ public class PentagramDrawer : MonoBehaviour
             return;
         }
 
-        Vector2 point_pos = _mainCamera.ScreenToWorldPoint(_inputHandler.MousePoisition);
+        Vector2 point_pos = _mainCamera.ScreenToWorldPoint(_inputHandler.MousePosition);
 
         //Если пользователь попытался выйти за границу рисования
         if (Vector2.Distance(point_pos, _center) > _drawingRange)
