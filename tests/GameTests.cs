@@ -9,9 +9,12 @@ using Xunit;
 // The engine stand-in has one world at a time, so the tests take turns.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>Each job as a user runs it: the example's scenes, driven by its typed commands.</summary>
-public class JobTests
+/// <summary>What the game does, as a user runs it: the example's scenes, driven by its typed commands.</summary>
+public class GameTests
 {
+    // Each test starts from no saved prefs, whatever ran before it.
+    public GameTests() => PlayerPrefs.DeleteAll();
+
     static string Start(string scene, string commands = "", bool keepPrefs = false)
     {
         if (!keepPrefs) PlayerPrefs.DeleteAll();
