@@ -15,9 +15,8 @@ public class GameTests
     // Each test starts from no saved prefs, whatever ran before it.
     public GameTests() => PlayerPrefs.DeleteAll();
 
-    static string Start(string scene, string commands = "", bool keepPrefs = false)
+    static string Start(string scene, string commands = "")
     {
-        if (!keepPrefs) PlayerPrefs.DeleteAll();
         Host.Start(scene);
         return Run(commands);
     }
@@ -29,7 +28,7 @@ public class GameTests
         return output.ToString();
     }
 
-    static string Menu(bool keepPrefs = false) => Start("Intro", "press space\nrelease space\nwait 3", keepPrefs);
+    static string Menu() => Start("Intro", "press space\nrelease space\nwait 3");
 
     static GameObject Named(string name) => PlayerLoop.Objects.First(o => o.name == name);
 
@@ -87,7 +86,7 @@ public class GameTests
         Assert.DoesNotContain("Demon/Body", shown);
 
         SaveDemon(0, 0.5f);
-        Menu(keepPrefs: true);
+        Menu();
         shown = Run("click MenuController CreateDemonMenu\nshow");
         Assert.Contains("Pentagram/Drawer", shown);
         Assert.Contains("Demon/Body (0.00, 0.00): spline 4 points", shown);
@@ -154,14 +153,14 @@ public class GameTests
     public void SelectMenuShowsSavedHeadsAndKeepsTheChosenSlot()
     {
         SaveDemon(1, 0.6f);
-        Menu(keepPrefs: true);
+        Menu();
         var shown = Run("click MenuController SelectDemonMenu\nshow");
         Assert.Contains("Slot1/Head", shown);
         Assert.DoesNotContain("Slot0", shown);
         Assert.DoesNotContain("DesktopButton", shown);
 
         Assert.Contains("Canvas/DesktopButton", Run("click MenuController SelectSlot 1\nshow"));
-        Menu(keepPrefs: true);
+        Menu();
         Assert.Equal(1, MenuController.Instance.TargetSlot);
     }
 
@@ -170,7 +169,7 @@ public class GameTests
     {
         SaveDemon(0, 0.2f);
         SaveDemon(1, 0.6f);
-        Menu(keepPrefs: true);
+        Menu();
         Run("click MenuController SelectSlot 1\nclick MenuController Desktop\nwait 2");
         Assert.Equal("GameOverlay", SceneManager.GetActiveScene().name);
         Assert.Equal(0.6f, Find<DemonHeadCreator>().HeadSize);
@@ -203,7 +202,7 @@ public class GameTests
     public void ShiftAltQQuitsTheOverlayButQAloneDoesNot()
     {
         SaveDemon(0, 0.5f);
-        Menu(keepPrefs: true);
+        Menu();
         Assert.DoesNotContain("quit", Run("click MenuController Desktop\nwait 2\npress q\nrelease q\nwait 1\npress shift\nwait 1\npress q\nrelease q\nwait 1"));
         Assert.Contains("quit", Run("press alt\nwait 1\npress q"));
     }
@@ -220,7 +219,7 @@ public class GameTests
         Run("click MusicController SetNewVolumeMultiplier 0.5\nwait 1");
         Assert.Equal(0.1f, music.volume, 5);
 
-        Menu(keepPrefs: true);
+        Menu();
         music = Named("MusicController").GetComponent<AudioSource>();
         Assert.Equal(0.2f, music.volume);
         Run("click MusicController ChangeToIngameVolume\nwait 1");
